@@ -1,0 +1,10 @@
+using System;
+
+namespace EnigmaticThunder.Util
+{
+    /// <summary>
+    /// Marker attribute with no members, allowed only on class declarations.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class)] 
+    public class ManualNetworkRegistrationAttribute : Attribute { }
+}

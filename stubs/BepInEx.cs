@@ -103,10 +103,11 @@ namespace BepInEx.Configuration
         /// </summary>
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue)
         {
-            if (!Section(section).TryGetValue(key, out string text))
+            Dictionary<string, string> entriesOfSection = Section(section);
+            if (!entriesOfSection.TryGetValue(key, out string text))
             {
                 text = defaultValue is bool flag ? (flag ? "true" : "false") : Convert.ToString(defaultValue, CultureInfo.InvariantCulture);
-                Section(section)[key] = text;
+                entriesOfSection[key] = text;
                 File.WriteAllLines(ConfigFilePath, sections.Where(entries => entries.Value.Count > 0)
                     .SelectMany(entries => new[] { "[" + entries.Key + "]" }.Concat(entries.Value.Select(entry => entry.Key + " = " + entry.Value)).Concat(new[] { "" })));
             }

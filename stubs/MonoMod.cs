@@ -17,6 +17,7 @@ namespace MonoMod.RuntimeDetour.HookGen
         private static readonly Harmony harmony = new Harmony("MonoMod.RuntimeDetour.HookGen");
 #endif
         private static readonly Dictionary<MethodBase, List<Delegate>> hooksByMethod = new Dictionary<MethodBase, List<Delegate>>();
+        private static readonly MethodInfo typedMethod = typeof(HookEndpointManager).GetMethod(nameof(Typed), BindingFlags.NonPublic | BindingFlags.Static);
 
         /// <summary>
         /// Set while orig runs the method, so that its next call runs the original body.
@@ -85,8 +86,7 @@ namespace MonoMod.RuntimeDetour.HookGen
                 }
                 Type selfType = hooks[index].GetType().GetMethod("Invoke").GetParameters()[1].ParameterType;
                 Action<object> orig = origSelf => Run(hooks, index - 1, method, origSelf);
-                Delegate typedOrig = (Delegate)typeof(HookEndpointManager).GetMethod(nameof(Typed), BindingFlags.NonPublic | BindingFlags.Static)
-                    .MakeGenericMethod(selfType).Invoke(null, new object[] { orig });
+                Delegate typedOrig = (Delegate)typedMethod.MakeGenericMethod(selfType).Invoke(null, new object[] { orig });
                 hooks[index].DynamicInvoke(typedOrig, self);
             }
             catch (TargetInvocationException e)

@@ -134,11 +134,11 @@ namespace UnityEngine
             using (StreamReader reader = new StreamReader(stream, Encoding.UTF8, true, 1024, true))
             {
                 string line;
-                while ((line = reader.ReadLine()) != null)
+                while ((line = reader.ReadLine()?.Trim()) != null)
                 {
-                    if (line.Trim().Length > 0)
+                    if (line.Length > 0)
                     {
-                        bundle.assets[line.Trim()] = null;
+                        bundle.assets[line] = null;
                     }
                 }
             }
